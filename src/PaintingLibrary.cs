@@ -172,10 +172,10 @@ sealed class PaintingLibrary : IDisposable
 
     internal static RectInt ArcticCalendarPhoto(int width, int height)
     {
-        // For a 384-pixel poster the photo is 186 rows tall and starts at y 198; at least one row
-        // is always kept.
+        // For a 384-pixel poster the photo is rows 0 to 185, since Unity counts rows from the
+        // bottom; at least one row is always kept.
         int photoHeight = Mathf.Max(1, Mathf.FloorToInt(height * (186f / 384f)));
-        return new RectInt(0, height - photoHeight, width, photoHeight);
+        return new RectInt(0, 0, width, photoHeight);
     }
 
     private Texture2D ReplacePhoto(Texture background, RectInt area)
