@@ -32,7 +32,7 @@ sealed class PaintingLibrary : IDisposable
     /// Composites are cached per background, artwork and area so repeated picks reuse one texture;
     /// the library owns and destroys them.
     /// </summary>
-    private readonly Dictionary<(Texture Background, Texture2D Artwork, RectInt Area), Texture2D> layeredPrints = new();
+    private readonly Dictionary<(Texture Background, Texture2D Artwork, RectInt Area), Texture2D> composites = new();
     internal int Count => images.Count;
 
     /// <summary>
@@ -183,7 +183,7 @@ sealed class PaintingLibrary : IDisposable
         // Picking advances the deck even when the composite comes from the cache.
         Texture2D artwork = Pick();
         var key = (background, artwork, area);
-        if (layeredPrints.TryGetValue(key, out Texture2D cached)) return cached;
+        if (composites.TryGetValue(key, out Texture2D cached)) return cached;
 
         int width = background.width;
         int height = background.height;
@@ -225,7 +225,7 @@ sealed class PaintingLibrary : IDisposable
             result.Apply(true, true);
             // Cached only after Apply succeeds; on failure the result is destroyed and nothing is
             // stored.
-            layeredPrints.Add(key, result);
+            composites.Add(key, result);
             return result;
         }
         catch
@@ -239,8 +239,8 @@ sealed class PaintingLibrary : IDisposable
     {
         // Composites go first; both collections are cleared so a second Dispose destroys nothing
         // twice.
-        foreach (Texture2D texture in layeredPrints.Values) UnityEngine.Object.Destroy(texture);
-        layeredPrints.Clear();
+        foreach (Texture2D texture in composites.Values) UnityEngine.Object.Destroy(texture);
+        composites.Clear();
         foreach (Image image in images) UnityEngine.Object.Destroy(image.Texture);
         images.Clear();
     }
