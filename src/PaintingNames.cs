@@ -15,7 +15,7 @@ static class PaintingNames
         @"picture frame (?:picture|picture \d+)|hotel painting \d+|painting danish flag)$",
         RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
     // Renderer clone/instance names must be removed before their terminal numbers (e.g. "Painting H 9 (0)").
-    private static readonly Regex Geometry = new(@"\s*\((?:clone|instance|\d+)\)$",
+    private static readonly Regex CloneSuffix = new(@"\s*\((?:clone|instance|\d+)\)$",
         RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
     private static readonly Regex SurfaceMaps = new(
         @"(?:^| )(?:normal|normals|roughness|metallic|occlusion|mask|emission|back|dirt)(?: |$)",
@@ -53,7 +53,7 @@ static class PaintingNames
         do
         {
             previous = normalized;
-            normalized = Geometry.Replace(normalized, "");
+            normalized = CloneSuffix.Replace(normalized, "");
         }
         while (previous != normalized);
         return Space.Replace(normalized, " ").Trim();
