@@ -209,14 +209,13 @@ sealed class PaintingLibrary : IDisposable
 
         try
         {
-            var replaced = new Texture2D(width, height, TextureFormat.RGBA32, true)
+            result = new Texture2D(width, height, TextureFormat.RGBA32, true)
             {
                 name = artwork.name + " " + background.name
             };
-            replaced.wrapMode = TextureWrapMode.Clamp;
-            replaced.filterMode = FilterMode.Trilinear;
-            replaced.anisoLevel = 4;
-            result = replaced;
+            result.wrapMode = TextureWrapMode.Clamp;
+            result.filterMode = FilterMode.Trilinear;
+            result.anisoLevel = 4;
 
             // The background goes first so the artwork, stretched to the area regardless of aspect
             // ratio, overwrites only that window.
