@@ -157,7 +157,7 @@ sealed class PaintingLibrary : IDisposable
         int width = frame.width;
         int height = frame.height;
         // For a 1024x960 frame the insets are 28 and 45 pixels, leaving a 968x870 window.
-        int horizontalInset = Mathf.RoundToInt(width * 0.02734375f);
+        int horizontalInset = Mathf.RoundToInt(width * (28f / 1024f));
         int verticalInset = Mathf.RoundToInt(height * (45f / 960f));
         var area = new RectInt(horizontalInset, verticalInset,
                                width - 2 * horizontalInset, height - 2 * verticalInset);
